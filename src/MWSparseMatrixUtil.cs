@@ -33,32 +33,32 @@ namespace MathWorks.MATLAB.NET.Utility
             {
                 case 6:
                     {
-                        intPtr = new IntPtr((void*)Module1.uo(this.m_pMXArray, indices, realComponent));
+                        intPtr = new IntPtr(Module1.uo(this.m_pMXArray, indices, realComponent));
                         break;
                     }
                 case 7:
                     {
-                        intPtr = new IntPtr((void*)Module1.un(this.m_pMXArray, indices, realComponent));
+                        intPtr = new IntPtr(Module1.un(this.m_pMXArray, indices, realComponent));
                         break;
                     }
                 case 9:
                     {
-                        intPtr = new IntPtr((void*)Module1.uj(this.m_pMXArray, indices, realComponent));
+                        intPtr = new IntPtr(Module1.uj(this.m_pMXArray, indices, realComponent));
                         break;
                     }
                 case 10:
                     {
-                        intPtr = new IntPtr((void*)Module1.uk(this.m_pMXArray, indices, realComponent));
+                        intPtr = new IntPtr(Module1.uk(this.m_pMXArray, indices, realComponent));
                         break;
                     }
                 case 12:
                     {
-                        intPtr = new IntPtr((void*)Module1.ul(this.m_pMXArray, indices, realComponent));
+                        intPtr = new IntPtr(Module1.ul(this.m_pMXArray, indices, realComponent));
                         break;
                     }
                 case 14:
                     {
-                        intPtr = new IntPtr((void*)Module1.um(this.m_pMXArray, indices, realComponent));
+                        intPtr = new IntPtr(Module1.um(this.m_pMXArray, indices, realComponent));
                         break;
                     }
                 default:
@@ -78,7 +78,7 @@ namespace MathWorks.MATLAB.NET.Utility
         {
             if (Module1.mxIsLogical_proxy(this.m_pMXArray))
             {
-                return new IntPtr((void*)Module1.ui(this.m_pMXArray, indices, true));
+                return new IntPtr(Module1.ui(this.m_pMXArray, indices, true));
             }
             // For a real array the real-part element is the whole answer.
             IntPtr intPtr = this.Get(indices, true);
@@ -86,14 +86,14 @@ namespace MathWorks.MATLAB.NET.Utility
             {
                 return intPtr;
             }
-            mxArray_tag* pointer = (mxArray_tag*)intPtr.ToPointer();
-            void* pointer2 = this.Get(indices, false).ToPointer();
+            mxArray_tag* pointer = (mxArray_tag*)intPtr;
+            mxArray_tag* pointer2 = (mxArray_tag*)this.Get(indices, false);
             int num = Module1.mxGetClassID_proxy(pointer);
             // The class ID comes from the element array, so the combined value keeps the element's
             // class.
             mxArray_tag* ptr = Module1.mxCreateNumericMatrix_730_proxy(1u, 1u, num, 1);
             void* value = Module1.mxGetData_proxy(pointer);
-            void* value2 = Module1.mxGetData_proxy((mxArray_tag*)pointer2);
+            void* value2 = Module1.mxGetData_proxy(pointer2);
             void* value3 = Module1.mxGetData_proxy(ptr);
             void* value4 = Module1.mxGetImagData_proxy(ptr);
             // The 1x1 complex matrix was created with its own real and imaginary buffers; they are
@@ -104,7 +104,7 @@ namespace MathWorks.MATLAB.NET.Utility
             // element arrays, which therefore must not be destroyed while the result is in use.
             Module1.mxSetData_proxy(ptr, value);
             Module1.mxSetImagData_proxy(ptr, value2);
-            return new IntPtr((void*)ptr);
+            return new IntPtr(ptr);
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace MathWorks.MATLAB.NET.Utility
         public unsafe void Set(int[] indices, [MarshalAs(UnmanagedType.U1)] bool realComponent, IntPtr pValueArray)
         {
             int num = Module1.mxGetClassID_proxy(this.m_pMXArray);
-            void* value = Module1.mxGetData_proxy((mxArray_tag*)((void*)pValueArray));
+            void* value = Module1.mxGetData_proxy((mxArray_tag*)pValueArray);
             switch (num)
             {
                 case 6:
@@ -155,26 +155,26 @@ namespace MathWorks.MATLAB.NET.Utility
         /// </summary>
         public unsafe void Set(int[] indices, IntPtr pValueArray)
         {
-            void* value = Module1.mxGetData_proxy((mxArray_tag*)((void*)pValueArray));
+            void* value = Module1.mxGetData_proxy((mxArray_tag*)pValueArray);
             if (Module1.mxIsLogical_proxy(this.m_pMXArray))
             {
                 Module1.up(this.m_pMXArray, indices, true, value);
                 return;
             }
             this.Set(indices, true, pValueArray);
-            if (Module1.mxIsComplex_proxy(this.m_pMXArray) && Module1.mxIsComplex_proxy((mxArray_tag*)((void*)pValueArray)))
+            if (Module1.mxIsComplex_proxy(this.m_pMXArray) && Module1.mxIsComplex_proxy((mxArray_tag*)pValueArray))
             {
                 int num = Module1.mxGetClassID_proxy(this.m_pMXArray);
                 // A real 1x1 array is used as a carrier so the imaginary buffer of the value can
                 // be passed through the real-part setter.
                 mxArray_tag* ptr = Module1.mxCreateNumericMatrix_730_proxy(1u, 1u, num, 0);
                 void* value2 = Module1.mxGetData_proxy(ptr);
-                void* value3 = Module1.mxGetImagData_proxy((mxArray_tag*)((void*)pValueArray));
+                void* value3 = Module1.mxGetImagData_proxy((mxArray_tag*)pValueArray);
                 // Its own real buffer is freed before the value's imaginary buffer is attached,
                 // which avoids a leak.
                 Module1.mxFree_proxy(value2);
                 Module1.mxSetData_proxy(ptr, value3);
-                IntPtr pValueArray2 = new IntPtr((void*)ptr);
+                IntPtr pValueArray2 = new IntPtr(ptr);
                 this.Set(indices, false, pValueArray2);
                 return;
             }
