@@ -63,7 +63,7 @@ namespace MathWorks.MATLAB.NET.Utility
                     }
                 default:
                     {
-                        intPtr = new IntPtr(0);
+                        intPtr = IntPtr.Zero;
                         break;
                     }
             }
@@ -174,8 +174,7 @@ namespace MathWorks.MATLAB.NET.Utility
                 // which avoids a leak.
                 Module1.mxFree_proxy(value2);
                 Module1.mxSetData_proxy(ptr, value3);
-                IntPtr pValueArray2 = new IntPtr(ptr);
-                this.Set(indices, false, pValueArray2);
+                this.Set(indices, false, new IntPtr(ptr));
                 return;
             }
         }
