@@ -28,46 +28,46 @@ namespace MathWorks.MATLAB.NET.Utility
         /// </summary>
         public unsafe IntPtr Get(int[] indices, [MarshalAs(UnmanagedType.U1)] bool realComponent)
         {
-            IntPtr intPtr;
+            IntPtr element;
             switch (Module1.mxGetClassID_proxy(this.m_pMXArray))
             {
                 case 6:
                     {
-                        intPtr = new IntPtr(Module1.uo(this.m_pMXArray, indices, realComponent));
+                        element = new IntPtr(Module1.uo(this.m_pMXArray, indices, realComponent));
                         break;
                     }
                 case 7:
                     {
-                        intPtr = new IntPtr(Module1.un(this.m_pMXArray, indices, realComponent));
+                        element = new IntPtr(Module1.un(this.m_pMXArray, indices, realComponent));
                         break;
                     }
                 case 9:
                     {
-                        intPtr = new IntPtr(Module1.uj(this.m_pMXArray, indices, realComponent));
+                        element = new IntPtr(Module1.uj(this.m_pMXArray, indices, realComponent));
                         break;
                     }
                 case 10:
                     {
-                        intPtr = new IntPtr(Module1.uk(this.m_pMXArray, indices, realComponent));
+                        element = new IntPtr(Module1.uk(this.m_pMXArray, indices, realComponent));
                         break;
                     }
                 case 12:
                     {
-                        intPtr = new IntPtr(Module1.ul(this.m_pMXArray, indices, realComponent));
+                        element = new IntPtr(Module1.ul(this.m_pMXArray, indices, realComponent));
                         break;
                     }
                 case 14:
                     {
-                        intPtr = new IntPtr(Module1.um(this.m_pMXArray, indices, realComponent));
+                        element = new IntPtr(Module1.um(this.m_pMXArray, indices, realComponent));
                         break;
                     }
                 default:
                     {
-                        intPtr = IntPtr.Zero;
+                        element = IntPtr.Zero;
                         break;
                     }
             }
-            return intPtr;
+            return element;
         }
 
         /// <summary>
@@ -81,30 +81,30 @@ namespace MathWorks.MATLAB.NET.Utility
                 return new IntPtr(Module1.ui(this.m_pMXArray, indices, true));
             }
             // For a real array the real-part element is the whole answer.
-            IntPtr intPtr = this.Get(indices, true);
+            IntPtr element = this.Get(indices, true);
             if (!Module1.mxIsComplex_proxy(this.m_pMXArray))
             {
-                return intPtr;
+                return element;
             }
-            mxArray_tag* pointer = (mxArray_tag*)intPtr;
-            mxArray_tag* pointer2 = (mxArray_tag*)this.Get(indices, false);
-            int num = Module1.mxGetClassID_proxy(pointer);
+            mxArray_tag* realElement = (mxArray_tag*)element;
+            mxArray_tag* imagElement = (mxArray_tag*)this.Get(indices, false);
+            int classID = Module1.mxGetClassID_proxy(realElement);
             // The class ID comes from the element array, so the combined value keeps the element's
             // class.
-            mxArray_tag* ptr = Module1.mxCreateNumericMatrix_730_proxy(1u, 1u, num, 1);
-            void* value = Module1.mxGetData_proxy(pointer);
-            void* value2 = Module1.mxGetData_proxy(pointer2);
-            void* value3 = Module1.mxGetData_proxy(ptr);
-            void* value4 = Module1.mxGetImagData_proxy(ptr);
+            mxArray_tag* result = Module1.mxCreateNumericMatrix_730_proxy(1u, 1u, classID, 1);
+            void* realData = Module1.mxGetData_proxy(realElement);
+            void* imagData = Module1.mxGetData_proxy(imagElement);
+            void* ownReal = Module1.mxGetData_proxy(result);
+            void* ownImag = Module1.mxGetImagData_proxy(result);
             // The 1x1 complex matrix was created with its own real and imaginary buffers; they are
             // freed first so that swapping in the element buffers below does not leak them.
-            Module1.mxFree_proxy(value3);
-            Module1.mxFree_proxy(value4);
+            Module1.mxFree_proxy(ownReal);
+            Module1.mxFree_proxy(ownImag);
             // After these two calls the result holds the data buffers of the two single-part
             // element arrays, which therefore must not be destroyed while the result is in use.
-            Module1.mxSetData_proxy(ptr, value);
-            Module1.mxSetImagData_proxy(ptr, value2);
-            return new IntPtr(ptr);
+            Module1.mxSetData_proxy(result, realData);
+            Module1.mxSetImagData_proxy(result, imagData);
+            return new IntPtr(result);
         }
 
         /// <summary>
@@ -112,9 +112,9 @@ namespace MathWorks.MATLAB.NET.Utility
         /// </summary>
         public unsafe void Set(int[] indices, [MarshalAs(UnmanagedType.U1)] bool realComponent, IntPtr pValueArray)
         {
-            int num = Module1.mxGetClassID_proxy(this.m_pMXArray);
+            int classID = Module1.mxGetClassID_proxy(this.m_pMXArray);
             void* value = Module1.mxGetData_proxy((mxArray_tag*)pValueArray);
-            switch (num)
+            switch (classID)
             {
                 case 6:
                 {
@@ -164,17 +164,17 @@ namespace MathWorks.MATLAB.NET.Utility
             this.Set(indices, true, pValueArray);
             if (Module1.mxIsComplex_proxy(this.m_pMXArray) && Module1.mxIsComplex_proxy((mxArray_tag*)pValueArray))
             {
-                int num = Module1.mxGetClassID_proxy(this.m_pMXArray);
+                int classID = Module1.mxGetClassID_proxy(this.m_pMXArray);
                 // A real 1x1 array is used as a carrier so the imaginary buffer of the value can
                 // be passed through the real-part setter.
-                mxArray_tag* ptr = Module1.mxCreateNumericMatrix_730_proxy(1u, 1u, num, 0);
-                void* value2 = Module1.mxGetData_proxy(ptr);
-                void* value3 = Module1.mxGetImagData_proxy((mxArray_tag*)pValueArray);
+                mxArray_tag* carrier = Module1.mxCreateNumericMatrix_730_proxy(1u, 1u, classID, 0);
+                void* carrierData = Module1.mxGetData_proxy(carrier);
+                void* imagValue = Module1.mxGetImagData_proxy((mxArray_tag*)pValueArray);
                 // Its own real buffer is freed before the value's imaginary buffer is attached,
                 // which avoids a leak.
-                Module1.mxFree_proxy(value2);
-                Module1.mxSetData_proxy(ptr, value3);
-                this.Set(indices, false, new IntPtr(ptr));
+                Module1.mxFree_proxy(carrierData);
+                Module1.mxSetData_proxy(carrier, imagValue);
+                this.Set(indices, false, new IntPtr(carrier));
                 return;
             }
         }
