@@ -175,7 +175,6 @@ namespace MathWorks.MATLAB.NET.Utility
                 Module1.mxFree_proxy(carrierData);
                 Module1.mxSetData_proxy(carrier, imagValue);
                 this.Set(indices, false, new IntPtr(carrier));
-                return;
             }
         }
 
